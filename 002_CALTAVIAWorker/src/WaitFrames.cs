@@ -1,3 +1,5 @@
+using CALTAVIA.Common;
+
 namespace CALTAVIA.Worker
 {
     namespace Yield
