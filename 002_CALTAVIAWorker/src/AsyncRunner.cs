@@ -51,7 +51,8 @@ namespace CALTAVIA.Worker
 
         /// <summary>
         /// Aborts every thread currently inside a delegate; queued items that have not started are
-        /// untouched. An aborted delegate leaves its feedback neither successful nor erring.
+        /// untouched. An aborted delegate leaves its feedback erring with code EXCEPTION, because
+        /// the catch block turns the ThreadAbortException into an ErrorMsg before the abort goes on.
         /// </summary>
         public static void KillAll()
         {
@@ -97,11 +98,15 @@ namespace CALTAVIA.Worker
                     this.Error(e);
                     mFeedback.Error(ErrorMsg.ForException(e));
                 }
-                // Removal happens after the feedback is set, so a waiting job may see the result
-                // while the thread still counts as active.
-                lock (threadSet)
+                finally
                 {
-                    threadSet.Remove(Thread.CurrentThread);
+                    // Removal happens after the feedback is set, so a waiting job may see the
+                    // result while the thread still counts as active. It is in a finally so that
+                    // an aborted thread is removed too.
+                    lock (threadSet)
+                    {
+                        threadSet.Remove(Thread.CurrentThread);
+                    }
                 }
                 // Dropping the references lets the delegate and feedback be collected even if this
                 // wrapper stays alive.
@@ -139,9 +144,12 @@ namespace CALTAVIA.Worker
                     this.Error(e);
                     mFeedback.Error(ErrorMsg.ForException(e));
                 }
-                lock (threadSet)
+                finally
                 {
-                    threadSet.Remove(Thread.CurrentThread);
+                    lock (threadSet)
+                    {
+                        threadSet.Remove(Thread.CurrentThread);
+                    }
                 }
                 mFunc = null;
                 mFeedback = null;

@@ -89,10 +89,16 @@ namespace CALTAVIA.Worker
             }
 
             /// <summary>
-            /// Targets are not ticked from here, so per-frame targets such as WaitFrames advance
-            /// only if the driver ticks them itself.
+            /// The tick is passed on to every target, so per-frame targets such as WaitFrames
+            /// advance; after Cancel there are no targets left to tick.
             /// </summary>
-            void Yieldable.OnFrame() {}
+            void Yieldable.OnFrame() {
+                if (!mCanceled) {
+                    foreach (Yieldable i in mTargets) {
+                        i.OnFrame();
+                    }
+                }
+            }
 
             //将这些操作符重定向到Jobs类，是为了可以直接用yield语句，
             //而不需要象Jobs.WaitAll(...)或Jobs.Wait(...)这么写

@@ -52,7 +52,12 @@ namespace CALTAVIA.Worker.Yield
 
         void Yieldable.OnFrame()
         {
-            // intentionally empty
+            // The tick is passed on to every target, so per-frame targets such as WaitFrames
+            // advance; after Cancel there are no targets left to tick.
+            if (!mCanceled)
+            {
+                mTargets.Stream().ForEach(i => i.OnFrame());
+            }
         }
 
         public static WaitAll operator &(WaitAll a, WaitAll b)
