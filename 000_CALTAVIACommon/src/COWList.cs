@@ -25,15 +25,7 @@ namespace CALTAVIA.Common
         public T this[int index]
         {
             get { return mItems[index]; }
-            set
-            {
-                lock (this)
-                {
-                    var copy = (T[])mItems.Clone();
-                    copy[index] = value;
-                    mItems = copy;
-                }
-            }
+            set { Write(list => list[index] = value); }
         }
 
         public int Count { get { return mItems.Length; } }
@@ -41,15 +33,12 @@ namespace CALTAVIA.Common
 
         public void Add(T item)
         {
-            lock (this)
-            {
-                Insert(mItems.Length, item);
-            }
+            Write(list => list.Add(item));
         }
 
         public void Clear()
         {
-            mItems = new T[0];
+            Write(list => list.Clear());
         }
 
         public bool Contains(T item)
@@ -69,41 +58,19 @@ namespace CALTAVIA.Common
 
         public void Insert(int index, T item)
         {
-            lock (this)
-            {
-                var old = mItems;
-                var copy = new T[old.Length + 1];
-                Array.Copy(old, 0, copy, 0, index);
-                copy[index] = item;
-                Array.Copy(old, index, copy, index + 1, old.Length - index);
-                mItems = copy;
-            }
+            Write(list => list.Insert(index, item));
         }
 
         public bool Remove(T item)
         {
-            lock (this)
-            {
-                int index = IndexOf(item);
-                if (index < 0)
-                {
-                    return false;
-                }
-                RemoveAt(index);
-                return true;
-            }
+            bool removed = false;
+            Write(list => removed = list.Remove(item));
+            return removed;
         }
 
         public void RemoveAt(int index)
         {
-            lock (this)
-            {
-                var old = mItems;
-                var copy = new T[old.Length - 1];
-                Array.Copy(old, 0, copy, 0, index);
-                Array.Copy(old, index + 1, copy, index, old.Length - index - 1);
-                mItems = copy;
-            }
+            Write(list => list.RemoveAt(index));
         }
 
         public IEnumerator<T> GetEnumerator()
@@ -114,6 +81,19 @@ namespace CALTAVIA.Common
         IEnumerator IEnumerable.GetEnumerator()
         {
             return mItems.GetEnumerator();
+        }
+
+        /// <summary>
+        /// Writers take turns; each changes a copy and then puts it in place of the old array.
+        /// </summary>
+        private void Write(Action<List<T>> change)
+        {
+            lock (this)
+            {
+                var copy = new List<T>(mItems);
+                change(copy);
+                mItems = copy.ToArray();
+            }
         }
     }
 }
