@@ -217,6 +217,8 @@ namespace CALTAVIA.Tests
         [Fact]
         public void KillAllStopsARunningDelegate()
         {
+            // A thread of an earlier run may still be leaving the set.
+            Assert.True(SpinWait.SpinUntil(() => AsyncRunner.ActiveThreadsCount == 0, 5000));
             var started = new ManualResetEventSlim();
             AsyncFeedback feedback = AsyncRunner.Run(() =>
             {
