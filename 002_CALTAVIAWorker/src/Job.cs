@@ -174,9 +174,11 @@ namespace CALTAVIA.Worker
 
         private void DoCancel()
         {
-            if (mCurrYield.IsNotNull() && !mCurrYield.Finished)
+            // Read once, because OnFrame on the worker thread may clear the field meanwhile.
+            Yieldable currYield = mCurrYield;
+            if (currYield.IsNotNull() && !currYield.Finished)
             {
-                mCurrYield.Cancel();
+                currYield.Cancel();
             }
         }
 

@@ -11,6 +11,7 @@ namespace CALTAVIA.Worker
     {
         private Worker mWorker;
         private volatile bool mInited;
+        private readonly object mLock = new object();
 
         public bool Inited { get { return mInited; } }
 
@@ -31,9 +32,13 @@ namespace CALTAVIA.Worker
 
         protected void OnFrame()
         {
-            if (mInited)
+            // Held for the whole frame, so a Dispose on another thread waits until it ends.
+            lock (mLock)
             {
-                mWorker.OnFrame(this);
+                if (mInited)
+                {
+                    mWorker.OnFrame(this);
+                }
             }
         }
 
@@ -41,15 +46,18 @@ namespace CALTAVIA.Worker
 
         /// <summary>
         /// Disposes the worker only if Init finished; the driver cannot be used again afterwards
-        /// without a new Init.
+        /// without a new Init. Called from another thread, it waits for a running frame to end.
         /// </summary>
         public virtual void Dispose()
         {
-            if (mInited)
+            lock (mLock)
             {
-                mWorker.Dispose();
-                mWorker = null;
-                mInited = false;
+                if (mInited)
+                {
+                    mWorker.Dispose();
+                    mWorker = null;
+                    mInited = false;
+                }
             }
         }
 
