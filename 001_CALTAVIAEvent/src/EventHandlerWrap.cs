@@ -635,6 +635,7 @@ namespace CALTAVIA.Event
 			this.handlerSourceArg3 = null;
 			this.handlerSourceArg4 = null;
 			this.handlerSourceArg5 = null;
+			this.handlerGeneral = null;
 		}
 	}
 }

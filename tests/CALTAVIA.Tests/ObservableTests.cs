@@ -111,6 +111,9 @@ namespace CALTAVIA.Tests
             other.Dispose();
             Assert.Null(b3.Val);
             Assert.True(b3.Disposed);
+
+            Assert.Equal("7", proto.ToString());
+            Assert.Equal("", new ObsVal<string>(null).ToString());
         }
 
         [Fact]

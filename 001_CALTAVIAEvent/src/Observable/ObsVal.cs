@@ -57,8 +57,8 @@ namespace CALTAVIA.Event.Observable
 
         /// <summary>
         /// On the prototype this stores the value and raises its own OnChanged. It then copies the
-        /// value into every bound copy except source and raises theirs. Source is skipped because
-        /// its setter already stored the value.
+        /// value into every bound copy except source and raises theirs, source's too. Source is
+        /// skipped in the copy because its setter already stored the value.
         /// </summary>
         private void OnChange(TValue newValue, TValue oldValue, ObsVal<TValue> source)
         {
@@ -74,8 +74,8 @@ namespace CALTAVIA.Event.Observable
                         if (val != source)
                         {
                             val.mValue = newValue;
-                            val.Trigger(oldValue, mValue);
                         }
+                        val.Trigger(oldValue, mValue);
                     }
                 }
             }
@@ -142,7 +142,8 @@ namespace CALTAVIA.Event.Observable
         }
         public override string ToString()
         {
-            return Value.ToString();
+            // A null value, which the setter allows, reads as an empty string.
+            return Value.IsNull() ? string.Empty : Value.ToString();
         }
 
         public static implicit operator TValue(ObsVal<TValue> v)
