@@ -28,13 +28,13 @@ namespace CALTAVIA.Worker
             /// <summary>
             /// Cancel makes Finished true regardless of frames counted.
             /// </summary>
-            private bool caneled;
+            private bool canceled;
 
             bool Yieldable.FinishJob { get { return false; } }
 
             bool Waitable.Finished { 
                 get {
-                    if (caneled) {
+                    if (canceled) {
                         return true;
                     }
                     // WaitFrames(120) is finished after the 120th OnFrame call; WaitFrames(0) is
@@ -43,12 +43,12 @@ namespace CALTAVIA.Worker
                 }
             }
 
-            bool Cancelable.Canceled { get { return caneled; } }
+            bool Cancelable.Canceled { get { return canceled; } }
 
             public WaitFrames(uint frames) {
                 totalFrames = frames;
                 currFrames = 0;
-                caneled = false;
+                canceled = false;
             }
 
             void Yieldable.OnFrame() {
@@ -59,7 +59,7 @@ namespace CALTAVIA.Worker
 
             void Cancelable.Cancel() {
                 // Cancel likewise changes only the copy it is called on.
-                caneled = true;
+                canceled = true;
             }
             
             //将这些操作符重定向到Jobs类，是为了可以直接用yield语句，
