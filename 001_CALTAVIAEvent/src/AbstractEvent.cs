@@ -262,8 +262,7 @@ namespace CALTAVIA.Event
         {
             if (HasHandler)
             {
-                var node = mFirstNode.Find(handler);
-                return RemoveNode(node);
+                return RemoveNode(mFirstNode.Find(handler));
             }
             return false;
         }
@@ -272,8 +271,7 @@ namespace CALTAVIA.Event
         {
             if (HasHandler)
             {
-                var node = mFirstNode.Find(handler);
-                return RemoveNode(node);
+                return RemoveNode(mFirstNode.Find(handler));
             }
             return false;
         }
@@ -282,8 +280,7 @@ namespace CALTAVIA.Event
         {
             if (HasHandler)
             {
-                var node = mFirstNode.Find(handler);
-                return RemoveNode(node);
+                return RemoveNode(mFirstNode.Find(handler));
             }
             return false;
         }
@@ -292,8 +289,7 @@ namespace CALTAVIA.Event
         {
             if (HasHandler)
             {
-                var node = mFirstNode.Find(handler);
-                return RemoveNode(node);
+                return RemoveNode(mFirstNode.Find(handler));
             }
             return false;
         }
@@ -302,8 +298,7 @@ namespace CALTAVIA.Event
         {
             if (HasHandler)
             {
-                var node = mFirstNode.Find(handler);
-                return RemoveNode(node);
+                return RemoveNode(mFirstNode.Find(handler));
             }
             return false;
         }
@@ -312,8 +307,7 @@ namespace CALTAVIA.Event
         {
             if (HasHandler)
             {
-                var node = mFirstNode.Find(handler);
-                return RemoveNode(node);
+                return RemoveNode(mFirstNode.Find(handler));
             }
             return false;
         }
@@ -322,8 +316,7 @@ namespace CALTAVIA.Event
         {
             if (HasHandler)
             {
-                var node = mFirstNode.Find(handler);
-                return RemoveNode(node);
+                return RemoveNode(mFirstNode.Find(handler));
             }
             return false;
         }

@@ -282,8 +282,7 @@ namespace CALTAVIA.Event
 					}
 					// A fresh bundle is made per call and never disposed here, so a handler may
 					// keep it after returning.
-					EventRelated eventr = new EventRelated(args);
-					this.handlerGeneral(eventr);
+					this.handlerGeneral(new EventRelated(args));
 					break;
 			}
 			locked = false;
@@ -459,8 +458,7 @@ namespace CALTAVIA.Event
 						{
 							args[0] = arg1;
 						}
-						EventRelated eventr = new EventRelated(args);
-						return this.filterGeneral(eventr);
+						return this.filterGeneral(new EventRelated(args));
 				}
 			}
 			return true;
